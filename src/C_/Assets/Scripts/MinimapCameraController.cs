@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public class MinimapCameraController : MonoBehaviour {
+
+	private GameObject Player;  // Hero object
+
+	// Use this for initialization
+	void Start () {
+		Player = GameObject.Find("Player");
+	}
+	
+	// Update is called once per frame
+	void Update () {
+		Vector3 parentPosition = Player.transform.position;
+		transform.position = new Vector3(parentPosition.x,transform.position.y,parentPosition.z);
+		transform.rotation = Quaternion.Euler(90f,Player.transform.rotation.eulerAngles.y,0f);
+	}
+}
