@@ -46,12 +46,11 @@ public static class Program {
 		}
 	}
 
-	// Breaks each wall of the level, then waits for the game to move on.
+	// Plays the level, then waits for the game to move on.
 	public static void PlayLevel() {
 		Console.WriteLine("== " + SceneManager.GetActiveScene().name);
 		Frames(FrameTime);
-		BreakWalls();
-		PlayerHUDController hud = GameObject.Find("HUD").GetComponent<PlayerHUDController>();
+		PlayerHUDController hud = BreakWalls();
 		Console.WriteLine(hud.NewRecord.enabled ? hud.NewRecord.text : hud.TimeToBeat.text + " " + hud.CurrentBestTime.text);
 		WaitForNextScene();
 	}
@@ -63,7 +62,8 @@ public static class Program {
 		}
 	}
 
-	public static void BreakWalls() {
+	// Breaks each wall of the level and gives back its HUD.
+	public static PlayerHUDController BreakWalls() {
 		PlayerHUDController hud = GameObject.Find("HUD").GetComponent<PlayerHUDController>();
 		Transform minimap = GameObject.Find("Minimap Camera").transform;
 		Transform walls = GameObject.Find("Breakable Walls").transform;
@@ -72,6 +72,7 @@ public static class Program {
 			Frames(FrameTime);
 			Console.WriteLine("  {0}  {1}  minimap camera at {2}", hud.WallsLeft.text, hud.Timer.text, minimap.position);
 		}
+		return hud;
 	}
 
 	// Holds the charge button until powered up, runs the player into the wall as physics would report it, and lets go.

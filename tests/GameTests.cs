@@ -157,8 +157,7 @@ public class GameTests : IDisposable {
 	public void FinishingALevelRecordsItsTimeAndMovesOn() {
 		Program.Menu().StartNewGame();
 		Engine.Frame(Program.FrameTime);
-		var hud = Find<PlayerHUDController>("HUD");
-		Program.BreakWalls();
+		var hud = Program.BreakWalls();
 		Assert.Equal("Finished!", hud.WallsLeft.text);
 		Assert.True(hud.NewRecord.enabled);
 		Assert.False(hud.TimeToBeat.enabled);
@@ -175,8 +174,7 @@ public class GameTests : IDisposable {
 		// Slower than the best: the time to beat, and the best stays.
 		GameManager.SetBestTimeForLevel("Level 4", 0.5f);
 		Load("Level 4");
-		hud = Find<PlayerHUDController>("HUD");
-		Program.BreakWalls();
+		hud = Program.BreakWalls();
 		Assert.False(hud.NewRecord.enabled);
 		Assert.True(hud.TimeToBeat.enabled);
 		Assert.Equal("00:00:50", hud.CurrentBestTime.text);
