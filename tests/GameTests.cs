@@ -12,7 +12,6 @@ using Xunit;
 public class GameTests : IDisposable {
 
 	readonly string dataPath = Directory.CreateTempSubdirectory().FullName;
-	readonly float[] defaultTotals = { 6099.99f, 6099.99f, 6099.99f };
 
 	public GameTests() {
 		Engine.Clear();
@@ -36,8 +35,12 @@ public class GameTests : IDisposable {
 
 	[Fact]
 	public void SavedRecordsAreReadBackOrFallBackToTheDefaults() {
-		Assert.Empty(GameManager.LoadData().levelTimes);
-		Assert.Equal(defaultTotals, GameManager.LoadData().totalTimes);
+		void AssertDefaults() {
+			GameManager.GameData defaults = GameManager.LoadData();
+			Assert.Empty(defaults.levelTimes);
+			Assert.Equal(new[] { 6099.99f, 6099.99f, 6099.99f }, defaults.totalTimes);
+		}
+		AssertDefaults();
 
 		GameManager.SetBestTimeForLevel("Level 2", 12.5f);
 		GameManager.SetBestTotalTimes(new[] { 40f, 50f, 60f });
@@ -46,12 +49,10 @@ public class GameTests : IDisposable {
 		Assert.Equal(new[] { 40f, 50f, 60f }, data.totalTimes);
 
 		GameManager.EraseSaveData();
-		Assert.Empty(GameManager.LoadData().levelTimes);
-		Assert.Equal(defaultTotals, GameManager.LoadData().totalTimes);
+		AssertDefaults();
 
 		File.WriteAllBytes(Path.Combine(dataPath, "gameData.dat"), new byte[] { 1, 2 });
-		Assert.Empty(GameManager.LoadData().levelTimes);
-		Assert.Equal(defaultTotals, GameManager.LoadData().totalTimes);
+		AssertDefaults();
 	}
 
 	[Fact]
