@@ -60,7 +60,7 @@ public class BreakableWall : MonoBehaviour {
 
 				// Cubes start at pX,pY
 				Vector3 d = new Vector3(0f, pX, pY);
-				GameObject debrisBlock = Instantiate(Debris, transform.position + d, Quaternion.identity) as GameObject;
+				GameObject debrisBlock = Instantiate(Debris, transform.position + d, Quaternion.identity);
 				debrisBlock.transform.parent = transform.parent;
 
 				Rigidbody debrisBody = debrisBlock.GetComponent<Rigidbody>();
