@@ -46,13 +46,12 @@ public class BreakableWall : MonoBehaviour {
 		PlayerHUDController.DestroyWall();
 
 		// Break this wall into a grid of debris blocks sized by the sheetrock and wall scale.
-		int x,y,height;
-		height = Mathf.FloorToInt(Sheetrock.transform.localScale.y);
+		int height = Mathf.FloorToInt(Sheetrock.transform.localScale.y);
 		int width = Mathf.FloorToInt(Sheetrock.transform.localScale.z);
 		height = Mathf.FloorToInt(height * transform.localScale.y);
 		width = Mathf.FloorToInt(width * transform.localScale.z);
-		for (x=0; x<height; ++x) {
-			for (y=0; y<width; ++y) {
+		for (int x=0; x<height; ++x) {
+			for (int y=0; y<width; ++y) {
 
 				// Offset of this block from the wall's position.
 				float pX = 0.5f + x;
@@ -79,8 +78,7 @@ public class BreakableWall : MonoBehaviour {
 		audio.Play();
 
 		// Destroy all children!
-		int c;
-		for (c=0; c<transform.childCount; ++c) {
+		for (int c=0; c<transform.childCount; ++c) {
 			Destroy(transform.GetChild(c).gameObject);
 		}
 

@@ -108,13 +108,9 @@ public class PlayerHUDController : MonoBehaviour {
 	}
 
 	public static string GetFormattedTime(float t) {
-		string FormattedTime;
-
 		// Format seconds as minutes, seconds and hundredths.
 		TimeSpan timeSpan = TimeSpan.FromSeconds(t);
-		FormattedTime = string.Format("{0:D2}:{1:D2}:{2:D2}", Mathf.Clamp(timeSpan.Minutes,0,99),timeSpan.Seconds, timeSpan.Milliseconds/10);
-
-		return FormattedTime;
+		return string.Format("{0:D2}:{1:D2}:{2:D2}", Mathf.Clamp(timeSpan.Minutes,0,99),timeSpan.Seconds, timeSpan.Milliseconds/10);
 	}
 
 	private void OnDestroyLastWall() {
@@ -124,9 +120,8 @@ public class PlayerHUDController : MonoBehaviour {
 		_levelComplete = true;
 
 		// If this time was the Player's new record,
-		float oldRecord;
 		Scene scene = SceneManager.GetActiveScene();
-		oldRecord = GameManager.GetBestTimeForLevel(scene.name);
+		float oldRecord = GameManager.GetBestTimeForLevel(scene.name);
 
 		if (TimeCompleted < oldRecord) {
 			// Enable the text object that displays "This is a new Record!"
