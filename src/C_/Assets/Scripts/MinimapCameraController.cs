@@ -11,8 +11,8 @@ public class MinimapCameraController : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		Vector3 parentPosition = Player.transform.position;
-		transform.position = new Vector3(parentPosition.x,transform.position.y,parentPosition.z);
+		Vector3 playerPosition = Player.transform.position;
+		transform.position = new Vector3(playerPosition.x,transform.position.y,playerPosition.z);
 		transform.rotation = Quaternion.Euler(90f,Player.transform.rotation.eulerAngles.y,0f);
 	}
 }
