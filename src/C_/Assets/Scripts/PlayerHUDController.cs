@@ -90,8 +90,7 @@ public class PlayerHUDController : MonoBehaviour {
 		// Update the charge meter based on the player's charge level.
 		float CLevel = PlayerController.ChargeLevel / PlayerController.movementSettings.TimeToChargeSurge;
 		float NewWidth = Mathf.Lerp(0f,MeterMaxWidth,CLevel);
-		Vector3 NewSizeDelta = new Vector3(NewWidth,MeterHeight,1f);
-		ChargeMeter.sizeDelta = NewSizeDelta;
+		ChargeMeter.sizeDelta = new Vector2(NewWidth,MeterHeight);
 
 		// Hide the charge meter when the player isn't charing.
 		Color NewColor = ChargeMeterImage.color;
