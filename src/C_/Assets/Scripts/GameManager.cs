@@ -184,7 +184,7 @@ public class GameManager : MonoBehaviour {
 
 		GameData data = new GameData();
 
-		if (File.Exists(Application.persistentDataPath + '/' + "gameData.dat")) {
+		if (File.Exists(Application.persistentDataPath + "/gameData.dat")) {
 			FileStream file = File.Open(Application.persistentDataPath + "/gameData.dat", FileMode.Open);
 			BinaryReader reader = new BinaryReader(file);
 			try {
